@@ -55,7 +55,7 @@ namespace UnityEngine
 
     public static class Input
     {
-        internal static HashSet<KeyCode> held = new HashSet<KeyCode>(), last = new HashSet<KeyCode>();
+        internal static HashSet<KeyCode> held = new(), last = new();
 
         // The host's call before each frame: these keys are down during it.
         public static void Hold(params KeyCode[] keys)
@@ -100,7 +100,7 @@ namespace UnityEngine
         public string name;
         public string tag = "Untagged";
         public Transform transform;
-        internal List<Component> components = new List<Component>();
+        internal List<Component> components = new();
         internal bool isNew = true;
         internal float destroyTime = float.MaxValue;
 
@@ -171,7 +171,7 @@ namespace UnityEngine
 
     public class Animator : Component
     {
-        Dictionary<string, bool> flags = new Dictionary<string, bool>();
+        Dictionary<string, bool> flags = new();
 
         public void SetBool(string name, bool value) => flags[name] = value;
         public bool GetBool(string name) => flags.TryGetValue(name, out bool value) && value;
@@ -196,8 +196,8 @@ namespace UnityEngine
     // The host's side: it plays the scene one frame at a time.
     public static class Engine
     {
-        internal static List<GameObject> scene = new List<GameObject>();
-        static HashSet<(BoxCollider2D, BoxCollider2D)> contacts = new HashSet<(BoxCollider2D, BoxCollider2D)>();
+        internal static List<GameObject> scene = new();
+        static HashSet<(BoxCollider2D, BoxCollider2D)> contacts = new();
 
         public static void Prefab(GameObject obj) => scene.Remove(obj);
         public static int Count(string name) => scene.Count(o => o.name == name);
@@ -250,7 +250,7 @@ namespace UnityEngine
                 body.transform.position += (Vector3)body.velocity * Time.deltaTime;
             }
 
-            HashSet<(BoxCollider2D, BoxCollider2D)> touching = new HashSet<(BoxCollider2D, BoxCollider2D)>();
+            HashSet<(BoxCollider2D, BoxCollider2D)> touching = new();
             for (int i = 0; i < boxes.Count; i++)
                 for (int j = i + 1; j < boxes.Count; j++)
                     if (boxes[i].gameObject != boxes[j].gameObject && Touch(boxes[i], boxes[j])
