@@ -12,8 +12,7 @@ public class Camera : MonoBehaviour
     // Called once per frame, after all Update calls
     void LateUpdate()
     {
-        // Only x follows the player, so jumps never move the camera up or down; the two-argument
-        // constructor sets z to zero.
-        transform.position = new Vector3(player.position.x, transform.position.y);
+        // Only x follows the player, so jumps never move the camera up or down, and it keeps its own z.
+        transform.position = new Vector3(player.position.x, transform.position.y, transform.position.z);
     }
 }

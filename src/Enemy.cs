@@ -31,9 +31,9 @@ public class Enemy : MonoBehaviour
     {
         if (isHit == false)
         {
-            // Within 5 units the enemy stands still and fires, and the timer counts down only
+            // Within shootingRange the enemy stands still and fires, and the timer counts down only
             // while the player stays that close.
-            if (Vector2.Distance(transform.position, player.position) <= 5f)
+            if (Vector2.Distance(transform.position, player.position) <= shootingRange)
             {
                 rb.velocity = Vector2.zero;
                 if (shootTimer <= 0)
@@ -41,9 +41,7 @@ public class Enemy : MonoBehaviour
                     GameObject bullet = Instantiate(bulletPrefab, bulletSpawnPoint.position, Quaternion.identity);
                     Vector2 direction = player.position - bulletSpawnPoint.position;
                     direction.Normalize();
-                    // Shots from this path always travel at 10 units per second, whatever
-                    // bulletSpeed holds.
-                    bullet.GetComponent<Rigidbody2D>().velocity = direction * 10f;
+                    bullet.GetComponent<Rigidbody2D>().velocity = direction * bulletSpeed;
                     shootTimer = shootInterval;
                 }
                 else
