@@ -1,5 +1,4 @@
-// The scene that Unity's editor would hold, built in code: the objects, their components and the
-// scripts' public fields. Main plays it with KEYS:FRAMES arguments.
+// Stands in for the scene that Unity's editor would hold, built in code; Main plays it with KEYS:FRAMES.
 using System;
 using System.Linq;
 using UnityEngine;
@@ -50,7 +49,6 @@ public class Level
         camera.player = playerObject.transform;
     }
 
-    // Holds the keys, joined with + ("RightArrow+F", "None"), for that many frames.
     public void Play(string keys, int frames)
     {
         KeyCode[] held = keys.Split('+').Select(Enum.Parse<KeyCode>).ToArray();
@@ -68,7 +66,6 @@ public class Level
         box.isTrigger = isTrigger;
     }
 
-    // A square solid box and a Rigidbody2D.
     static GameObject AddBody(GameObject obj, float size, float gravityScale)
     {
         AddBox(obj, size, size, false);

@@ -1,5 +1,5 @@
-// A plain stand-in for the Unity engine, which can't run here: not Unity itself, only the members that
-// the scripts, the scene and the tests use, with a simple frame and box physics step (shared/DESIGN.md).
+// A plain stand-in for the Unity engine, which can't run here: only the members the scripts and the
+// scene use, with a simple frame and box physics step (shared/DESIGN.md).
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -13,18 +13,18 @@ namespace UnityEngine
 
         public Vector2(float x, float y) { this.x = x; this.y = y; }
 
-        public static Vector2 zero => new Vector2(0, 0);
-        public static Vector2 up => new Vector2(0, 1);
-        public static Vector2 left => new Vector2(-1, 0);
-        public static Vector2 right => new Vector2(1, 0);
+        public static Vector2 zero => new(0, 0);
+        public static Vector2 up => new(0, 1);
+        public static Vector2 left => new(-1, 0);
+        public static Vector2 right => new(1, 0);
 
         public void Normalize() { Vector3 v = this; v.Normalize(); this = v; }
 
         public static float Distance(Vector2 a, Vector2 b) => (float)Math.Sqrt((a.x - b.x) * (a.x - b.x) + (a.y - b.y) * (a.y - b.y));
 
-        public static Vector2 operator *(Vector2 a, float d) => new Vector2(a.x * d, a.y * d);
-        public static implicit operator Vector2(Vector3 v) => new Vector2(v.x, v.y);
-        public static implicit operator Vector3(Vector2 v) => new Vector3(v.x, v.y);
+        public static Vector2 operator *(Vector2 a, float d) => new(a.x * d, a.y * d);
+        public static implicit operator Vector2(Vector3 v) => new(v.x, v.y);
+        public static implicit operator Vector3(Vector2 v) => new(v.x, v.y);
     }
 
     public struct Vector3
@@ -33,22 +33,21 @@ namespace UnityEngine
 
         public Vector3(float x, float y, float z = 0) { this.x = x; this.y = y; this.z = z; }
 
-        // A vector too short to have a direction becomes zero.
         public void Normalize()
         {
             float length = (float)Math.Sqrt(x * x + y * y + z * z);
-            this = length > 1e-5f ? this * (1 / length) : new Vector3(0, 0);
+            this = length > 1e-5f ? this * (1 / length) : new(0, 0);
         }
 
-        public static Vector3 operator +(Vector3 a, Vector3 b) => new Vector3(a.x + b.x, a.y + b.y, a.z + b.z);
+        public static Vector3 operator +(Vector3 a, Vector3 b) => new(a.x + b.x, a.y + b.y, a.z + b.z);
         public static Vector3 operator -(Vector3 a, Vector3 b) => a + -b;
         public static Vector3 operator -(Vector3 a) => a * -1;
-        public static Vector3 operator *(Vector3 a, float d) => new Vector3(a.x * d, a.y * d, a.z * d);
+        public static Vector3 operator *(Vector3 a, float d) => new(a.x * d, a.y * d, a.z * d);
     }
 
     public struct Quaternion
     {
-        public static Quaternion identity => new Quaternion();
+        public static Quaternion identity => new();
     }
 
     public enum KeyCode { None, LeftArrow, RightArrow, Space, F }
@@ -57,7 +56,6 @@ namespace UnityEngine
     {
         internal static HashSet<KeyCode> held = new(), last = new();
 
-        // The host's call before each frame: these keys are down during it.
         public static void Hold(params KeyCode[] keys)
         {
             last = held;
@@ -133,13 +131,12 @@ namespace UnityEngine
 
     public class MonoBehaviour : Component { }
 
-    // No turn or scale passes from a parent to its children: only its position.
     public class Transform : Component
     {
         public Transform parent;
         public Vector3 localPosition;
         public Vector3 localEulerAngles;
-        public Vector3 localScale = new Vector3(1, 1, 1);
+        public Vector3 localScale = new(1, 1, 1);
 
         public Vector3 position
         {
@@ -182,7 +179,6 @@ namespace UnityEngine
         public bool isTrigger;
     }
 
-    // The one shape: an upright box centred on its object.
     public class BoxCollider2D : Collider2D
     {
         public Vector2 size;
@@ -193,7 +189,6 @@ namespace UnityEngine
         public GameObject gameObject;
     }
 
-    // The host's side: it plays the scene one frame at a time.
     public static class Engine
     {
         internal static List<GameObject> scene = new();
@@ -227,13 +222,12 @@ namespace UnityEngine
 
         static void SendAll(string method) => scene.Where(o => !o.isNew).ToList().ForEach(o => Send(o, method));
 
-        // Scripts' methods are found by name, private ones too, as Unity does.
         static void Send(GameObject obj, string method, object argument = null)
         {
             foreach (MonoBehaviour script in obj.components.OfType<MonoBehaviour>().ToList())
             {
-                MethodInfo info = script.GetType().GetMethod(method, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
-                info?.Invoke(script, argument == null ? null : new[] { argument });
+                script.GetType().GetMethod(method, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)
+                    ?.Invoke(script, argument == null ? null : new[] { argument });
             }
         }
 
@@ -244,7 +238,7 @@ namespace UnityEngine
             {
                 body.velocity.y -= 9.81f * body.gravityScale * Time.deltaTime;
                 bool standing = boxes.Any(a => a.gameObject == body.gameObject && !a.isTrigger
-                    && boxes.Any(b => !b.isTrigger && b.GetComponent<Rigidbody2D>() == null && Touch(a, b)));
+                    && boxes.Any(b => !b.isTrigger && !HasBody(b) && Touch(a, b)));
                 if (standing && body.velocity.y < 0)
                     body.velocity.y = 0;
                 body.transform.position += (Vector3)body.velocity * Time.deltaTime;
@@ -254,7 +248,7 @@ namespace UnityEngine
             for (int i = 0; i < boxes.Count; i++)
                 for (int j = i + 1; j < boxes.Count; j++)
                     if (boxes[i].gameObject != boxes[j].gameObject && Touch(boxes[i], boxes[j])
-                        && (boxes[i].GetComponent<Rigidbody2D>() != null || boxes[j].GetComponent<Rigidbody2D>() != null))
+                        && (HasBody(boxes[i]) || HasBody(boxes[j])))
                         touching.Add((boxes[i], boxes[j]));
 
             foreach ((BoxCollider2D a, BoxCollider2D b) in touching.Union(contacts).ToList())
@@ -275,7 +269,8 @@ namespace UnityEngine
             contacts = touching;
         }
 
-        // Two boxes touch when they overlap or meet edge to edge.
+        static bool HasBody(BoxCollider2D box) => box.GetComponent<Rigidbody2D>() != null;
+
         static bool Touch(BoxCollider2D a, BoxCollider2D b)
         {
             Vector3 d = a.transform.position - b.transform.position;
