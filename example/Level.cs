@@ -1,4 +1,4 @@
-// Stands in for the scene that Unity's editor would hold, built in code; Main plays it with KEYS:FRAMES.
+// Stands in for the scene Unity's editor would hold; Main plays it with KEYS:FRAMES.
 using System;
 using System.Linq;
 using UnityEngine;

@@ -1,5 +1,4 @@
-// A plain stand-in for the Unity engine, which can't run here: only the members the scripts and the
-// scene use, with a simple frame and box physics step (shared/DESIGN.md).
+// A plain stand-in for the Unity engine, which can't run here: the members the scripts and scene use.
 using System;
 using System.Collections.Generic;
 using System.Linq;
