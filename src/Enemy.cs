@@ -42,6 +42,7 @@ public class Enemy : MonoBehaviour
                     Vector2 direction = player.position - bulletSpawnPoint.position;
                     direction.Normalize();
                     bullet.GetComponent<Rigidbody2D>().velocity = direction * bulletSpeed;
+                    Destroy(bullet, 2f);
                     shootTimer = shootInterval;
                 }
                 else

@@ -16,6 +16,7 @@ public class PlayerMovement : MonoBehaviour
     private Rigidbody2D rb;
     private Animator anim;
     private bool isGrounded;
+    private bool jumpPressed;
     public Transform groundCheck;
     public float checkRadius = 0.5f;
     private SpriteRenderer sr;
@@ -58,16 +59,19 @@ public class PlayerMovement : MonoBehaviour
         else
             isWalking = true;
 
-        if (isGrounded && Input.GetKeyDown(KeyCode.Space))
+        if (isGrounded && jumpPressed)
         {
             // The jump replaces the whole velocity, so the horizontal speed drops to zero for this
             // step.
             rb.velocity = Vector2.up * jumpForce;
+            isGrounded = false;
         }
+        jumpPressed = false;
     }
 
     void Update()
     {
+        jumpPressed |= Input.GetKeyDown(KeyCode.Space);
         if (Input.GetKeyDown(KeyCode.F))
         {
             isShooting = true;

@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using Xunit;
 
-// Added to a bullet prefab by a test: each copy records its body for the test to read.
+// Added to a bullet prefab by a test: each copy records its body.
 public class Shot : MonoBehaviour
 {
     public static List<Rigidbody2D> fired = new();
@@ -35,12 +35,14 @@ public class GameTests
     [Fact]
     public void PlayerJumpsOnlyOnceItHasTouchedTheGround()
     {
+        level.player.transform.position = new Vector3(0, 1);
         level.Play("Space", 1);
-        level.Play("None", 5);
-        Assert.Equal(0f, level.player.transform.position.y);
+        level.Play("None", 30);
+        Assert.InRange(level.player.transform.position.y, -0.25f, 0f);
         level.Play("Space", 1);
         level.Play("None", 10);
         Assert.True(level.player.transform.position.y > 1);
+        level.Play("Space", 1);
         level.Play("None", 100);
         Assert.InRange(level.player.transform.position.y, -0.25f, 0f);
     }
